@@ -1,0 +1,113 @@
+using System;
+using System.Linq;
+using BRISANIA.DataTables;
+using Xunit;
+
+namespace BRISANIA.DataTables.Tests
+{
+    public class TableTests
+    {
+        internal static EF5DataTable People()
+        {
+            EF5DataTable table = new EF5DataTable("People");
+            table.Columns.Add("Id", typeof(int));
+            table.Columns.Add(new EF5DataColumn("Name", typeof(string)));
+            table.Rows.Add(new object[] { 3, "Cid" });
+            table.Rows.Add(new object[] { 1, "Ann" });
+            table.Rows.Add(new object[] { 2, "Bob" });
+            return table;
+        }
+
+        [Fact]
+        public void BulkLoadAppendsRows()
+        {
+            EF5DataTable table = new EF5DataTable("T");
+            table.Columns.Add("Id", typeof(int));
+            table.BeginLoadData();
+            table.LoadDataRow(new object[] { 1 }, true);
+            EF5DataRow last = table.LoadDataRow(new object[] { 2 }, false);
+            table.EndLoadData();
+
+            Assert.Equal(2, table.Rows.Count);
+            Assert.Same(last, table.Rows[1]);
+            Assert.Equal(2, table.Rows[1]["id"]);
+        }
+
+        [Fact]
+        public void CopiesOwnTheirRows()
+        {
+            EF5DataTable table = People();
+            EF5DataTable[] copies = { table.Copy(), table.Clone(), new EF5DataTable(table) };
+            foreach (EF5DataTable copy in copies)
+            {
+                Assert.Equal("People", copy.TableName);
+                Assert.Equal(2, copy.Columns.Count);
+                Assert.Equal(3, copy.Rows.Count);
+                copy.Rows[0]["Name"] = "Changed";
+                copy.Columns.Add("Extra");
+                Assert.Equal("Cid", table.Rows[0]["Name"]);
+                Assert.Equal(3, copy.Rows[0].ItemArray.Length);
+            }
+            Assert.Equal(2, table.Rows[0].ItemArray.Length);
+
+            EF5DataTable target = table.Clone();
+            target.Rows.Clear();
+            target.Rows.Add(new object[] { 9, "Old" });
+            target.PopulateFrom(table);
+            Assert.Equal(new object[] { 3, 1, 2 }, target.Rows.Cast<EF5DataRow>().Select(r => r["Id"]));
+            Assert.Same(target, target.Rows[0].Table);
+        }
+
+        private class PersonRow : EF5DataRow
+        {
+            public PersonRow(EF5DataRowBuilder builder) : base(builder) { }
+
+            public string Name { get { return (string)this["Name"]; } }
+        }
+
+        private class PersonTable : EF5TypedTableBase<PersonRow>
+        {
+            public PersonTable()
+            {
+                Columns.Add("Name", typeof(string));
+            }
+
+            protected override EF5DataRow NewRowFromBuilder(EF5DataRowBuilder builder)
+            {
+                return new PersonRow(builder);
+            }
+        }
+
+        [Fact]
+        public void TypedTableMakesAndEnumeratesItsRowType()
+        {
+            PersonTable table = new PersonTable();
+            EF5DataRow row = table.NewRow();
+            Assert.IsType<PersonRow>(row);
+            row["Name"] = "Ann";
+            table.Rows.Add(row);
+            table.Rows.Add(new object[] { "Bob" });
+
+            Assert.Equal(new[] { "Ann", "Bob" }, table.Select(p => p.Name));
+        }
+
+        [Fact]
+        public void CopyToDataTableMakesOrFillsATable()
+        {
+            EF5DataTable table = People();
+            var query = table.Rows.Cast<EF5DataRow>().Where(r => (int)r["Id"] > 1);
+
+            EF5DataTable result = query.CopyToDataTable();
+            Assert.Equal(new[] { "Id", "Name" }, result.Columns.Cast<EF5DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(typeof(int), result.Columns["Id"].DataType);
+            Assert.Equal(new object[] { "Cid", "Bob" }, result.Rows.Cast<EF5DataRow>().Select(r => r["Name"]));
+
+            query.CopyToDataTable(result);
+            Assert.Equal(4, result.Rows.Count);
+            result.Rows[2]["Name"] = "Changed";
+            Assert.Equal("Cid", table.Rows[0]["Name"]);
+
+            Assert.Throws<InvalidOperationException>(() => query.Where(r => false).CopyToDataTable());
+        }
+    }
+}
