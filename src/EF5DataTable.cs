@@ -525,7 +525,6 @@ namespace BRISANIA.DataTables
         {
             EF5DataColumn col = new EF5DataColumn(columnName, dataType); col.Collection = this; col.Ordinal = Count;
             this.Add(col);
-            _owningTable.AddColumn(columnName, dataType);
             return col;
         }
 

@@ -19,6 +19,46 @@ namespace BRISANIA.DataTables.Tests
         }
 
         [Fact]
+        public void BuildsATableInCode()
+        {
+            EF5DataTable table = People();
+            table.Columns.Add("Age", typeof(int));
+            table.Columns.Add(new EF5DataColumn("City", typeof(string)));
+            table.Columns.Add("Note");
+            EF5DataColumn first = new EF5DataColumn("First", typeof(string));
+            table.Columns.InsertAfter(-1, first);
+            table.Columns.InsertAfter(1, new EF5DataColumn("Mid", typeof(int)));
+            table.Columns.Remove("name");
+            table.Columns["AGE"].ColumnName = "Years";
+
+            Assert.Equal(new[] { "First", "Id", "Mid", "Years", "City", "Note" },
+                table.Columns.Cast<EF5DataColumn>().Select(c => c.ColumnName));
+            Assert.True(table.Columns.Contains("years"));
+            Assert.False(table.Columns.Contains("Age"));
+            Assert.Equal(3, table.Columns.IndexOf("YEARS"));
+            Assert.All(table.Rows.Cast<EF5DataRow>(), r => Assert.Equal(6, r.ItemArray.Length));
+
+            EF5DataRow row = table.Rows[1];
+            Assert.Equal(1, row[1]);
+            Assert.Equal(1, row["id"]);
+            Assert.True(row.IsNull(first));
+            Assert.True(row.IsNull("Years"));
+            row["Years"] = 40;
+            Assert.False(row.IsNull("years"));
+            Assert.Equal(40, row[table.Columns[3]]);
+
+            EF5DataRow added = table.NewRow();
+            added["Id"] = 4;
+            table.Rows.InsertAt(0, added);
+            table.Rows.Remove(table.Rows[1]);
+            table.Rows.RemoveAt(1);
+            Assert.Equal(new object[] { 4, 2 }, table.Rows.Cast<EF5DataRow>().Select(r => r["Id"]));
+            Assert.Equal(2, table.ToSystemDataTable().Rows.Count);
+            table.Rows.Clear();
+            Assert.Equal(0, table.Rows.Count);
+        }
+
+        [Fact]
         public void BulkLoadAppendsRows()
         {
             EF5DataTable table = new EF5DataTable("T");
