@@ -36,6 +36,7 @@ namespace BRISANIA.DataTables
 
             // Copy columns.
             _columns = new EF5DataColumnCollection(table.Columns);
+            _columns.Table = this;
 
             // Copy primary keys.
             int constraintCount = table.PrimaryKey.Length;
@@ -60,8 +61,7 @@ namespace BRISANIA.DataTables
         }
 
         /// <summary>
-        /// Copy constructor that follows the same steps as the DataTable one, but the copied column
-        /// collection is also re-owned.
+        /// Copy constructor that follows the same steps as the DataTable one.
         /// </summary>
         public EF5DataTable(EF5DataTable table)
         {

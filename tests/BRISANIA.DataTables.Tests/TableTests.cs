@@ -98,6 +98,31 @@ namespace BRISANIA.DataTables.Tests
             Assert.Same(target, target.Rows[0].Table);
         }
 
+        [Fact]
+        public void TradesTablesWithSystemData()
+        {
+            System.Data.DataTable source = new System.Data.DataTable("Stock");
+            source.Columns.Add("K", typeof(int));
+            source.Columns.Add("V", typeof(string));
+            source.Rows.Add(1, "a");
+            source.Rows.Add(2, "b");
+
+            EF5DataTable table = new EF5DataTable(source);
+            Assert.Equal("b", table.Rows[1]["v"]);
+            table.Columns.Add("L", typeof(string));
+            table.Columns.InsertAfter(0, new EF5DataColumn("M", typeof(int)));
+            table.Columns.Remove("V");
+            table.Rows.Add(new object[] { 3, 30, "c" });
+            Assert.Equal(3, new EF5DataView(table, null, new EF5SortInfo("K"), EF5DataViewRowState.CurrentRows).Count);
+
+            System.Data.DataTable back = table.ToSystemDataTable();
+            Assert.Equal("Stock", back.TableName);
+            Assert.Equal(new[] { "K", "M", "L" }, back.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(typeof(int), back.Columns["M"].DataType);
+            Assert.Equal(new object[] { 2, DBNull.Value, DBNull.Value }, back.Rows[1].ItemArray);
+            Assert.Equal(new object[] { 3, 30, "c" }, back.Rows[2].ItemArray);
+        }
+
         private class PersonRow : EF5DataRow
         {
             public PersonRow(EF5DataRowBuilder builder) : base(builder) { }
