@@ -230,6 +230,7 @@ namespace BRISANIA.DataTables
             for (int i = 0; i < origTables.Count; i++)
             {
                 EF5DataTable table = new EF5DataTable(origTables[i]);
+                table.DataSet = ds;
                 _tablePos.Add(table.TableName.ToUpper(), i);
                 _tables.Add(table);
             }
@@ -294,16 +295,16 @@ namespace BRISANIA.DataTables
 
         /// <summary>
         /// A table whose name already exists (ignoring case) replaces the old one at the same
-        /// position. Only a new entry gets this collection's DataSet assigned here.
+        /// position. Either way the table gets this collection's DataSet assigned here.
         /// </summary>
         public void Add(EF5DataTable table)
         {
             int pos = this.IndexOf(table.TableName);
+            table.DataSet = this.DataSet;
             if (pos == -1)
             {
                 pos = _tables.Count;
                 _tablePos.Add(table.TableName.ToUpper(), pos);
-                table.DataSet = this.DataSet;
                 _tables.Add(table);
             }
             else
@@ -1201,6 +1202,11 @@ namespace BRISANIA.DataTables
             EF5DataSet newDs = new EF5DataSet();
             newDs._dataSetName = this.DataSetName;
             newDs._tables = new EF5DataTableCollection(this.Tables);
+            newDs._tables.DataSet = newDs;
+            foreach (EF5DataTable table in newDs._tables)
+            {
+                table.DataSet = newDs;
+            }
             return newDs;
         }
 
