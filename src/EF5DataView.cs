@@ -20,8 +20,11 @@ namespace BRISANIA.DataTables
         /// Starts true so the first access builds the list.
         /// </summary>
         private bool _needsUpdating = true;
-        private int _sortColumnPos;
-        private CompareDelegate _myComparer;
+        /// <summary>
+        /// Position and comparer of each sort column, in the order of the sort's column names.
+        /// </summary>
+        private int[] _sortColumnPos;
+        private CompareDelegate[] _myComparer;
         private RowFilterDelegate _rowFilter;
         /// <summary>
         /// Growth step of the row array. When the array is full it grows by this many slots.
@@ -127,12 +130,11 @@ namespace BRISANIA.DataTables
 
             set
             {
-                // The sort counts as changed if the direction or the number of columns differs.
-                // Otherwise the names are compared pairwise.
-                bool changed = (value.Ascending != _sortInfo.Ascending) ||
+                // The sort counts as changed if there was none, or if the direction or the number
+                // of columns differs. Otherwise the names are compared pairwise.
+                bool changed = (_sortInfo == null) || (value.Ascending != _sortInfo.Ascending) ||
                         (value.ColumnNames.Length != _sortInfo.ColumnNames.Length);
                 string[] newColList = value.ColumnNames;
-                Array.Reverse(newColList);
 
                 // No change.
                 int index = 0;
@@ -147,8 +149,7 @@ namespace BRISANIA.DataTables
 
                 if (changed == true)
                 {
-                    _sortInfo.Ascending = value.Ascending;
-                    _sortInfo.ColumnNames = newColList;
+                    _sortInfo = new EF5SortInfo(newColList, value.Ascending);
                     _needsUpdating = true;
                 }
             }
@@ -199,35 +200,35 @@ namespace BRISANIA.DataTables
             return -1;//NOT FOUND!!
         }
         /// <summary>
-        /// Filters the rows into _rows, then sorts only when the filtered values were not already
-        /// ascending on the first sort column.
+        /// Filters the rows into _rows, then sorts only when the filtered rows were not already
+        /// ascending over the sort columns. Empty column names are no sort columns, so a view
+        /// without any lists its rows in table order.
         /// </summary>
         private void BuildRowList()
         {
             if (_needsUpdating == true)
             {
-                // The first sort column must exist, and its type must have an entry in _compares.
-                _sortColumnPos = _table.Columns.IndexOf(_sortInfo.ColumnNames[0]);
+                // Each sort column must exist, and its type must have an entry in _compares.
+                string[] sortColumns = (_sortInfo == null) ? new string[0] :
+                        _sortInfo.ColumnNames.Where(s => s != string.Empty).ToArray();
+                _sortColumnPos = new int[sortColumns.Length];
+                _myComparer = new CompareDelegate[sortColumns.Length];
+                for (int i = 0; i < sortColumns.Length; i++)
+                {
+                    _sortColumnPos[i] = _table.Columns.IndexOf(sortColumns[i]);
+                    Type sortColumnType = _table.Columns[_sortColumnPos[i]].DataType;
+                    _myComparer[i] = _compares[sortColumnType];
+                }
 
-                Type sortColumnType = _table.Columns[_sortColumnPos].DataType;
-                _myComparer = _compares[sortColumnType];
-
-                _rows = null;
+                _rows = new EF5DataRowView[0];
                 _count = 0;
 
                 // Filter the data based on the row filter.  The results are stored in _rows.
                 Boolean okToCompare = FilterTable();
 
-                if (okToCompare == false)
+                if (sortColumns.Length > 0)
                 {
-                    //SORT BY MULTIPLE values
-                    foreach (String s in _sortInfo.ColumnNames)
-                    {
-                        _sortColumnPos = _table.Columns.IndexOf(_sortInfo.ColumnNames[0]);
-                        sortColumnType = _table.Columns[_sortColumnPos].DataType;
-                        _myComparer = _compares[sortColumnType];
-                        SortTable();
-                    }
+                    SortTable(okToCompare);
                 }
 
                 _needsUpdating = false;
@@ -264,8 +265,8 @@ namespace BRISANIA.DataTables
         }
 
         /// <summary>
-        /// Copies the rows that pass the filter into _rows. Returns whether the sort-column values
-        /// came in non-descending order: 1,2,2,5 gives true and 1,3,2 gives false.
+        /// Copies the rows that pass the filter into _rows. Returns whether the rows came in
+        /// non-descending order over the sort columns: 1,2,2,5 gives true and 1,3,2 gives false.
         /// </summary>
         private Boolean FilterTable()
         {
@@ -275,8 +276,8 @@ namespace BRISANIA.DataTables
             Boolean ascending = true;
 
             // A null prevValue marks the first included row, which has nothing to compare against.
-            Object prevValue = null;
-            Object currValue = null;
+            EF5DataRow prevValue = null;
+            EF5DataRow currValue = null;
 
             for (Int32 i = 0; i < _table.Rows.Count; i++)
             {
@@ -295,10 +296,10 @@ namespace BRISANIA.DataTables
                         if (ascending == true)
                         {
                             // Load current value.
-                            currValue = row[_sortColumnPos];
+                            currValue = row;
 
                             // Check for sorted data.
-                            if ((prevValue != null) && (_myComparer(currValue, prevValue) == -1))
+                            if ((prevValue != null) && (CompareRows(currValue, prevValue) == -1))
                             {
                                 // Once false, later rows are still added but no longer compared.
                                 ascending = false;
@@ -318,31 +319,45 @@ namespace BRISANIA.DataTables
         }
 
         /// <summary>
-        /// Sorts the first _count entries ascending, then reverses them when the sort is
-        /// descending.
+        /// Sorts the first _count entries ascending unless they already are, then reverses them
+        /// when the sort is descending.
         /// </summary>
-        private void SortTable()
+        private void SortTable(Boolean sorted)
         {
-            // Are we ok?
-            if (_myComparer == null)
+            if (sorted == false)
             {
-                Type type = _table.Columns[_sortColumnPos].DataType;
-                throw new Exception("Unkown Type: " + type.Name);
+                QuickSortTable(0, _count - 1);
             }
-
-            QuickSortTable(_sortColumnPos, 0, _count - 1);
 
             if (_sortInfo.Ascending == false)
             {
-                Array.Reverse(_rows);
+                Array.Reverse(_rows, 0, _count);
             }
+        }
+
+        /// <summary>
+        /// Compares two rows over the sort columns in order: the first column that differs decides.
+        /// Returns -1, 0 or 1.
+        /// </summary>
+        private Int32 CompareRows(EF5DataRow row1, EF5DataRow row2)
+        {
+            for (int i = 0; i < _sortColumnPos.Length; i++)
+            {
+                Int32 result = _myComparer[i](row1[_sortColumnPos[i]], row2[_sortColumnPos[i]]);
+                if (result != 0)
+                {
+                    return Math.Sign(result);
+                }
+            }
+
+            return 0;
         }
 
         /// <summary>
         /// In-place quicksort over [left, right] that uses the first element as the pivot and fills
         /// holes alternately from the right and left.
         /// </summary>
-        private void QuickSortTable(Int32 column, Int32 left, Int32 right)
+        private void QuickSortTable(Int32 left, Int32 right)
         {
             // Save these values for later
             Int32 origLeft = left, origRight = right;
@@ -355,7 +370,7 @@ namespace BRISANIA.DataTables
             {
                 // Keep sweeping from the right for a value that needs to
                 // be on the left.
-                while ((_myComparer(_rows[right][column], temp[column]) != -1) && (left < right))
+                while ((CompareRows(_rows[right].Row, temp.Row) != -1) && (left < right))
                 {
                     right--;
                 }
@@ -367,7 +382,7 @@ namespace BRISANIA.DataTables
 
                     // Keep sweeping from the left for a value that needs to
                     // be on the right.
-                    while ((_myComparer(_rows[left][column], temp[column]) != 1) && (left < right))
+                    while ((CompareRows(_rows[left].Row, temp.Row) != 1) && (left < right))
                     {
                         left++;
                     }
@@ -390,12 +405,12 @@ namespace BRISANIA.DataTables
             // Sort each side as necessary.
             if (left < pivot)
             {
-                QuickSortTable(column, left, pivot - 1);
+                QuickSortTable(left, pivot - 1);
             }
 
             if (right > pivot)
             {
-                QuickSortTable(column, pivot + 1, right);
+                QuickSortTable(pivot + 1, right);
             }
         }
 

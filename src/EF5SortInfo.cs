@@ -3,13 +3,13 @@ using System.Linq;
 namespace BRISANIA.DataTables
 {
     /// <summary>
-    /// Sort column names and direction for a view. The first name is the column that BuildRowList
-    /// orders by.
+    /// Sort column names and direction for a view. BuildRowList orders by the first name, ties by
+    /// the second, and so on.
     /// </summary>
     public class EF5SortInfo
     {
         /// <summary>
-        /// The default is one empty name, so a view built with it needs a column with that name.
+        /// The default is one empty name, which a view takes as no sort column.
         /// </summary>
         private string[] _columnNames = new string[] { string.Empty };
         private bool _ascending = true;
