@@ -139,7 +139,8 @@ namespace BRISANIA.DataTables
             foreach (EF5DataRow dr in oldTable.Rows)
             {
                 EF5DataRow row = NewRow();
-                row.ItemArray = dr.ItemArray;
+                row.ItemArray = new Object[dr.ItemArray.Length];
+                dr.ItemArray.CopyTo(row.ItemArray, 0);
 
                 _rows.Add(row);
             }
@@ -155,7 +156,8 @@ namespace BRISANIA.DataTables
         public EF5DataRow LoadDataRow(Object[] data, bool test)
         {
             EF5DataRow row = NewRow();
-            row.ItemArray = data;
+            row.ItemArray = new Object[data.Length];
+            data.CopyTo(row.ItemArray, 0);
             this.Rows.Add(row);
 
             return row;

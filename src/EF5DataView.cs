@@ -441,7 +441,7 @@ namespace BRISANIA.DataTables
         {
             Int32 first = (Int32)obj1;
             Int32 second = (Int32)obj2;
-            Int32 result = (Int32)(first - second);
+            Int32 result = first.CompareTo(second);
 
             if (result > 0)
                 return 1;
@@ -456,7 +456,7 @@ namespace BRISANIA.DataTables
         {
             Int64 first = (Int64)obj1;
             Int64 second = (Int64)obj2;
-            Int64 result = (Int64)(first - second);
+            Int64 result = first.CompareTo(second);
 
             if (result > 0)
                 return 1;

@@ -12,13 +12,15 @@ namespace BRISANIA.DataTables
         public static EF5DataTable CopyToDataTable<T>(this IEnumerable<T> source) where T : EF5DataRow
         {
             EF5DataTable dt = new EF5DataTable();
-            IEnumerator<T> rows = source.GetEnumerator();
-            if (rows.MoveNext() == false)
-                throw new InvalidOperationException("The source contains no data");
-
-            foreach (EF5DataColumn col in rows.Current.Table.Columns)
+            using (IEnumerator<T> rows = source.GetEnumerator())
             {
-                dt.Columns.Add(new EF5DataColumn(col.ColumnName, col.DataType));
+                if (rows.MoveNext() == false)
+                    throw new InvalidOperationException("The source contains no data");
+
+                foreach (EF5DataColumn col in rows.Current.Table.Columns)
+                {
+                    dt.Columns.Add(new EF5DataColumn(col.ColumnName, col.DataType));
+                }
             }
 
             CopyToDataTable(source, dt);

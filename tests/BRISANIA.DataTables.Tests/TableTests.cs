@@ -63,14 +63,16 @@ namespace BRISANIA.DataTables.Tests
         {
             EF5DataTable table = new EF5DataTable("T");
             table.Columns.Add("Id", typeof(int));
+            object[] buffer = { 1 };
             table.BeginLoadData();
-            table.LoadDataRow(new object[] { 1 }, true);
-            EF5DataRow last = table.LoadDataRow(new object[] { 2 }, false);
+            table.LoadDataRow(buffer, true);
+            buffer[0] = 2;
+            EF5DataRow last = table.LoadDataRow(buffer, false);
             table.EndLoadData();
 
             Assert.Equal(2, table.Rows.Count);
             Assert.Same(last, table.Rows[1]);
-            Assert.Equal(2, table.Rows[1]["id"]);
+            Assert.Equal(new object[] { 1, 2 }, table.Rows.Cast<EF5DataRow>().Select(r => r["id"]));
         }
 
         [Fact]
@@ -96,6 +98,8 @@ namespace BRISANIA.DataTables.Tests
             target.PopulateFrom(table);
             Assert.Equal(new object[] { 3, 1, 2 }, target.Rows.Cast<EF5DataRow>().Select(r => r["Id"]));
             Assert.Same(target, target.Rows[0].Table);
+            target.Rows[0]["Name"] = "Changed";
+            Assert.Equal("Cid", table.Rows[0]["Name"]);
         }
 
         [Fact]
