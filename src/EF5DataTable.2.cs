@@ -203,9 +203,9 @@ namespace BRISANIA.DataTables
         /// </summary>
         internal void DeleteColumn(int columnPos)
         {
-            foreach (object r in _rows)
+            foreach (EF5DataRow r in _rows)
             {
-                ((EF5DataRow)r).DeleteColumn(columnPos);
+                r.DeleteColumn(columnPos);
             }
         }
 
@@ -214,9 +214,9 @@ namespace BRISANIA.DataTables
         /// </summary>
         internal void AddColumn(string columnName, Type dataType)
         {
-            foreach (object r in _rows)
+            foreach (EF5DataRow r in _rows)
             {
-                ((EF5DataRow)r).AddColumnToEnd(dataType);
+                r.AddColumnToEnd(dataType);
             }
         }
 
@@ -225,9 +225,9 @@ namespace BRISANIA.DataTables
         /// </summary>
         internal void InsertColumn(int pos, EF5DataColumn col)
         {
-            foreach (object r in _rows)
+            foreach (EF5DataRow r in _rows)
             {
-                ((EF5DataRow)r).InsertColumnAt(pos, col.DataType);
+                r.InsertColumnAt(pos, col.DataType);
             }
         }
 

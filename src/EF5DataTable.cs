@@ -1191,9 +1191,9 @@ namespace BRISANIA.DataTables
         public void Clear()
         {
             _dataSetName = DEFAULT_NAME;
-            foreach (object table in _tables)
+            foreach (EF5DataTable table in _tables)
             {
-                ((EF5DataTable)table).Clear();
+                table.Clear();
             }
         }
 

@@ -456,7 +456,7 @@ namespace BRISANIA.DataTables
         {
             Int64 first = (Int64)obj1;
             Int64 second = (Int64)obj2;
-            Int64 result = first.CompareTo(second);
+            Int32 result = first.CompareTo(second);
 
             if (result > 0)
                 return 1;
@@ -471,7 +471,7 @@ namespace BRISANIA.DataTables
         {
             Int32 first = Convert.ToInt32((Boolean)obj1);
             Int32 second = Convert.ToInt32((Boolean)obj2);
-            Int32 result = (Int32)(first - second);
+            Int32 result = first - second;
 
             if (result > 0)
                 return 1;
@@ -486,7 +486,7 @@ namespace BRISANIA.DataTables
         {
             Double first = (Double)obj1;
             Double second = (Double)obj2;
-            Double result = (Double)(first - second);
+            Double result = first - second;
 
             if (result > 0)
                 return 1;
@@ -501,7 +501,7 @@ namespace BRISANIA.DataTables
         {
             Single first = (Single)obj1;
             Single second = (Single)obj2;
-            Single result = (Single)(first - second);
+            Single result = first - second;
 
             if (result > 0)
                 return 1;
@@ -516,7 +516,7 @@ namespace BRISANIA.DataTables
         {
             Decimal first = (Decimal)obj1;
             Decimal second = (Decimal)obj2;
-            Decimal result = (Decimal)(first - second);
+            Decimal result = first - second;
 
             if (result > 0)
                 return 1;
@@ -539,7 +539,7 @@ namespace BRISANIA.DataTables
         public IEnumerator GetEnumerator()
         {
             BuildRowList();
-            return (IEnumerator)(new EF5DataRowViewEnumerator(_rows, _count));
+            return new EF5DataRowViewEnumerator(_rows, _count);
         }
     }
 
