@@ -132,8 +132,6 @@ namespace BRISANIA.DataTables
         /// </summary>
         public void PopulateFrom(EF5DataTable oldTable)
         {
-            this.TableName = this.TableName;
-
             _rows.Clear();
 
             foreach (EF5DataRow dr in oldTable.Rows)

@@ -405,7 +405,6 @@ namespace BRISANIA.DataTables
 
         public EF5DataColumnCollection(EF5DataColumnCollection origColumns)
         {
-            _columns = null;
             _columnPos.Clear();
             _columnType.Clear();
             int count = origColumns.Count;
@@ -418,7 +417,6 @@ namespace BRISANIA.DataTables
                 string upperName = c.ColumnName.ToUpper();
                 _columnPos.Add(upperName, i);
                 _columnType.Add(upperName, orig.DataType);
-                c.Ordinal = i;
                 _columns.Add(c);
             }
         }
@@ -428,7 +426,6 @@ namespace BRISANIA.DataTables
         /// </summary>
         public EF5DataColumnCollection(DataColumnCollection origColumns)
         {
-            _columns = null;
             _columnPos.Clear();
             _columnType.Clear();
             int count = origColumns.Count;
@@ -441,7 +438,6 @@ namespace BRISANIA.DataTables
                 string upperName = c.ColumnName.ToUpper();
                 _columnPos.Add(upperName, i);
                 _columnType.Add(upperName, orig.DataType);
-                c.Ordinal = orig.Ordinal;
                 _columns.Add(c);
             }
         }
@@ -517,14 +513,14 @@ namespace BRISANIA.DataTables
 
         public EF5DataColumn Add(string columnName)
         {
-            EF5DataColumn col = new EF5DataColumn(columnName); col.Collection = this; col.Ordinal = Count;
+            EF5DataColumn col = new EF5DataColumn(columnName);
             this.Add(col);
             return col;
         }
 
         public EF5DataColumn Add(string columnName, Type dataType)
         {
-            EF5DataColumn col = new EF5DataColumn(columnName, dataType); col.Collection = this; col.Ordinal = Count;
+            EF5DataColumn col = new EF5DataColumn(columnName, dataType);
             this.Add(col);
             return col;
         }
@@ -588,8 +584,7 @@ namespace BRISANIA.DataTables
                 {
                     EF5DataColumn col = _columns[i];
                     string newName = col.ColumnName.ToUpper();
-                    int newO = col.Ordinal;
-                    col.Ordinal = (newO - 1);
+                    col.Ordinal--;
                     _columnPos[newName]--;
                 }
 
@@ -993,8 +988,7 @@ namespace BRISANIA.DataTables
 
         public EF5DataRow Copy()
         {
-            EF5DataRow newRow = new EF5DataRow(this);
-            return newRow;
+            return new EF5DataRow(this);
         }
 
         #endregion public methods

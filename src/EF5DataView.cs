@@ -286,7 +286,7 @@ namespace BRISANIA.DataTables
                 //filter row by RowFilter!!!
                 if ((_rowFilter == null) || (_rowFilter(row) != false))
                 {
-                    Boolean include = true; ;
+                    Boolean include = true;
                     if (_rowFilter != null)
                         include = _rowFilter(row);
 

@@ -59,7 +59,7 @@ namespace BRISANIA.DataTables
         public override string ToString()
         {
             string columns = _columnNames == null ? string.Empty : string.Join(", ", _columnNames);
-            return string.Format("{0} {1}", columns, _ascending ? "ASC" : "DESC"); ;
+            return string.Format("{0} {1}", columns, _ascending ? "ASC" : "DESC");
         } 
     }
 }

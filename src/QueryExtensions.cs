@@ -36,8 +36,7 @@ namespace BRISANIA.DataTables
         {
             foreach (T row in source)
             {
-                Object[] values = row.ItemArray;
-                table.Rows.Add(values);
+                table.Rows.Add(row.ItemArray);
             }
         }
     }
