@@ -324,11 +324,11 @@ namespace BRISANIA.DataTables
         /// </summary>
         internal void Rename(string oldName, string newName)
         {
-            string tso = oldName.ToUpper();
-            int pos = this.IndexOf(tso);
+            string oldKey = oldName.ToUpper();
+            int pos = this.IndexOf(oldKey);
             if (pos >= 0)
             {
-                _tablePos.Remove(tso);
+                _tablePos.Remove(oldKey);
                 _tablePos.Add(newName.ToUpper(), pos);
             }
         }
@@ -340,8 +340,8 @@ namespace BRISANIA.DataTables
             if (pos >= 0)
             {
                 _tables.RemoveAt(pos);
-                Dictionary<string, int> newList = new Dictionary<string, int>(_tablePos);
-                newList.Remove(name);
+                Dictionary<string, int> newTablePos = new Dictionary<string, int>(_tablePos);
+                newTablePos.Remove(name);
                 // The loop reads _tablePos and writes to a copy, because changing a Dictionary
                 // while enumerating it throws InvalidOperationException. Entries after the removed
                 // table move down one place. Example: A=0, B=1, C=2; removing B leaves A=0, C=1.
@@ -349,10 +349,10 @@ namespace BRISANIA.DataTables
                 {
                     if (kv.Value > pos)
                     {
-                        newList[kv.Key] = newList[kv.Key] - 1;
+                        newTablePos[kv.Key] = newTablePos[kv.Key] - 1;
                     }
                 }
-                _tablePos = newList;
+                _tablePos = newTablePos;
             }
 
         }

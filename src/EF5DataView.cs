@@ -24,7 +24,7 @@ namespace BRISANIA.DataTables
         /// Position and comparer of each sort column, in the order of the sort's column names.
         /// </summary>
         private int[] _sortColumnPos;
-        private CompareDelegate[] _myComparer;
+        private CompareDelegate[] _sortColumnComparer;
         private RowFilterDelegate _rowFilter;
         /// <summary>
         /// Growth step of the row array. When the array is full it grows by this many slots.
@@ -212,23 +212,23 @@ namespace BRISANIA.DataTables
                 string[] sortColumns = (_sortInfo == null) ? new string[0] :
                         _sortInfo.ColumnNames.Where(s => s != string.Empty).ToArray();
                 _sortColumnPos = new int[sortColumns.Length];
-                _myComparer = new CompareDelegate[sortColumns.Length];
+                _sortColumnComparer = new CompareDelegate[sortColumns.Length];
                 for (int i = 0; i < sortColumns.Length; i++)
                 {
                     _sortColumnPos[i] = _table.Columns.IndexOf(sortColumns[i]);
                     Type sortColumnType = _table.Columns[_sortColumnPos[i]].DataType;
-                    _myComparer[i] = _compares[sortColumnType];
+                    _sortColumnComparer[i] = _compares[sortColumnType];
                 }
 
                 _rows = new EF5DataRowView[0];
                 _count = 0;
 
                 // Filter the data based on the row filter.  The results are stored in _rows.
-                Boolean okToCompare = FilterTable();
+                Boolean alreadySorted = FilterTable();
 
                 if (sortColumns.Length > 0)
                 {
-                    SortTable(okToCompare);
+                    SortTable(alreadySorted);
                 }
 
                 _needsUpdating = false;
@@ -343,7 +343,7 @@ namespace BRISANIA.DataTables
         {
             for (int i = 0; i < _sortColumnPos.Length; i++)
             {
-                Int32 result = _myComparer[i](row1[_sortColumnPos[i]], row2[_sortColumnPos[i]]);
+                Int32 result = _sortColumnComparer[i](row1[_sortColumnPos[i]], row2[_sortColumnPos[i]]);
                 if (result != 0)
                 {
                     return Math.Sign(result);
@@ -363,14 +363,14 @@ namespace BRISANIA.DataTables
             Int32 origLeft = left, origRight = right;
 
             // Pick an element and move it to the ends.
-            EF5DataRowView temp = _rows[left];
+            EF5DataRowView pivotRow = _rows[left];
 
 
             while (left < right)
             {
                 // Keep sweeping from the right for a value that needs to
                 // be on the left.
-                while ((CompareRows(_rows[right].Row, temp.Row) != -1) && (left < right))
+                while ((CompareRows(_rows[right].Row, pivotRow.Row) != -1) && (left < right))
                 {
                     right--;
                 }
@@ -382,7 +382,7 @@ namespace BRISANIA.DataTables
 
                     // Keep sweeping from the left for a value that needs to
                     // be on the right.
-                    while ((CompareRows(_rows[left].Row, temp.Row) != 1) && (left < right))
+                    while ((CompareRows(_rows[left].Row, pivotRow.Row) != 1) && (left < right))
                     {
                         left++;
                     }
@@ -396,7 +396,7 @@ namespace BRISANIA.DataTables
             }
 
             // Restore our "ringer" image
-            _rows[left] = temp;
+            _rows[left] = pivotRow;
 
             Int32 pivot = left;
             left = origLeft;
